@@ -1,0 +1,40 @@
+using Godot;
+using System;
+
+public partial class Potion : Item {
+	[Export]
+	public override string Name { get; set; } = "";
+
+	[Export]
+	public override string Description { get; set; } = "";
+
+	[Export]
+	public override string Sprite { get; set; } = "";
+
+	[Export]
+	public override string Modifier { get; set; } = "";
+
+	[Export]
+	public override Godot.Collections.Array<string> Modifiers {get;set;} = new Godot.Collections.Array<string>() {};
+
+    /// <summary>
+    /// A public field rather than a property, exported directly; new potions start red.
+    /// </summary>
+    [Export]
+    public Color LiquidColor = Colors.Red;
+
+    public Potion() {}
+
+    public Potion(string name, string description, Godot.Collections.Array<string> modifiers, string sprite) {
+        Name = name;
+        Description = description;
+        Modifiers = modifiers;
+        Sprite = sprite;
+    }
+    
+    /// <summary>
+    /// The copy carries name, description and sprite only; Modifier and Modifiers keep their empty
+    /// defaults and LiquidColor is red.
+    /// </summary>
+    public Potion Clone() => new Potion() {Name = Name, Description = Description, Sprite = Sprite};
+}
