@@ -157,4 +157,15 @@ public partial class BubbleContainer : Area2D
     {
         return _trackedObject;
     }
+
+    public void UpdateBubbleColor(BubbleType type)
+    {
+        Modulate = type switch
+        {
+            BubbleType.Crush => new Color("2980b9"),
+            BubbleType.Heat => new Color("e74c3c"),
+            BubbleType.Time => new Color("2ecc71"),
+            _ => Modulate
+        };
+    }
 }

@@ -1,0 +1,6 @@
+public enum BubbleType
+{
+	Crush,
+	Heat,
+	Time
+}

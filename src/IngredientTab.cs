@@ -1,0 +1,8 @@
+using Godot;
+
+namespace ingredient_tab
+{
+	public partial class IngredientTab : Control
+	{
+	}
+}

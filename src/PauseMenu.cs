@@ -1,0 +1,10 @@
+using Godot;
+
+public partial class PauseMenu : Control
+{
+	private void OnResumeButtonPressed()
+	{
+		GameManager.Instance.Resumes();
+		SceneManager.Instance.Pop();
+	}
+}
