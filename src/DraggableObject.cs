@@ -25,12 +25,12 @@ public partial class DraggableObject : RigidBody2D
 		_mass = Mass;
 	}
 
-	public Item GetItem()
+	public virtual Item GetItem()
 	{
 		return _item;
 	}
 
-	public void SetItem(Item item)
+	public virtual void SetItem(Item item)
 	{
 		_item = item;
 	}

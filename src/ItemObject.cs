@@ -4,12 +4,12 @@ public partial class ItemObject : DraggableObject
 {
     private Item _item;
 
-    public Item GetItem()
+    public override Item GetItem()
     {
         return _item;
     }
 
-    public void SetItem(Item item)
+    public override void SetItem(Item item)
     {
         _item = item;
         // Update sprite or other visual components if needed

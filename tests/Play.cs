@@ -43,4 +43,32 @@ public class Play
 	}
 
 	public T Node<T>(string path) where T : class => Tree.Root.GetNode<T>(path);
+
+	public Node2D World => Node<Node2D>("SceneManager/Game/World");
+
+	/// <summary>Puts a new object for the item into World at a point, as the game spawns results.</summary>
+	public DraggableObject Place(Item item, float x, float y)
+	{
+		var obj = Recipes.CreateItemObject(item);
+		obj.GlobalPosition = new Vector2(x, y);
+		World.AddChild(obj);
+		return obj;
+	}
+
+	/// <summary>What the game prints while the action runs.</summary>
+	public static string Output(Action action)
+	{
+		var printed = new StringWriter();
+		var stdout = Console.Out;
+		Console.SetOut(printed);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+		}
+		return printed.ToString();
+	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Godot;
 using Godot.Collections;
 using Xunit;
@@ -71,5 +72,38 @@ public class RecipeTests
 		Assert.False(_recipes.ItemCompare(a, null));
 		Assert.False(_recipes.ItemCompare(a, _recipes.ObtainPotion("Mana Potion")));
 		Assert.False(_recipes.ItemCompare(_recipes.ObtainPotion("Healing Potion"), _recipes.ObtainPotion("Mana Potion")));
+	}
+
+	[Fact]
+	public void FuseUsesItsRecipeOrCombinesAndRefusesAPotionFirst()
+	{
+		_recipes.GetRecipes().Add(new Recipe { Name = "Herb", Type = "ingredient", Action = "fuse", Ingredients = Key("Berry") });
+
+		var herb = _recipes.Fuse(_recipes.ObtainIngredient("Berry"));
+		var fused = _recipes.Fuse(_recipes.ObtainIngredient("Crystal"), _recipes.Heat(_recipes.ObtainIngredient("Berry")));
+
+		Assert.Equal("Herb", herb.Name);
+		Assert.Equal("Crystal", Assert.IsType<Ingredient>(fused).Name);
+		Assert.Equal(new[] { "Heated" }, fused.Modifiers);
+		Assert.Throws<System.InvalidCastException>(() => _recipes.Fuse(_recipes.ObtainPotion("Mana Potion")));
+	}
+
+	[Fact]
+	public void RandomPicksComeFromTheLoadedData()
+	{
+		var potion = _recipes.ObtainRandomPotion();
+
+		Assert.Contains(potion.Name, _recipes.GetPotions().Select(p => p.Name));
+		Assert.DoesNotContain(potion, _recipes.GetPotions());
+		Assert.Contains(_recipes.GetRandomIngredient(), _recipes.GetIngredients());
+	}
+
+	[Fact]
+	public void TestMixesTwiceIntoTheFallbackPotion()
+	{
+		var printed = Play.Output(_recipes.Test);
+
+		Assert.Contains("\nHealing Potion[]", printed);
+		Assert.Contains("Potion of Healing Potion[]", printed);
 	}
 }
