@@ -90,7 +90,7 @@ public static class Scenes
 		var bubbleSprite = new Sprite2D { Name = "Sprite", Texture = GD.Load<Texture2D>("res://assets/bubble.png") };
 		bubble.AddChild(bubbleSprite);
 		bubble.AddChild(Circle(40));
-		bubble.AddChild(Area(new BubbleContainer { Name = "BubbleContainer" }, 0, 0, 30, ItemLayer));
+		bubble.AddChild(Area(new BubbleContainer { Name = "BubbleContainer" }, 0, 0, 40, ItemLayer));
 		bubble.Set("_bubbleSprite", bubbleSprite);
 		world.AddChild(bubble);
 

@@ -11,6 +11,7 @@ public partial class CrushBubble : Node2D
 		bubbleContainer = GetNode<BubbleContainer>("BaseBubble/BubbleContainer");
 		if (bubbleContainer != null)
 		{
+			bubbleContainer.SetCurrentBubbleType(BubbleType.Crush);
 			bubbleContainer.Connect("ObjectPulled", new Callable(this, nameof(OnObjectPull)));
 			bubbleContainer.Connect("ObjectReleased", new Callable(this, nameof(OnObjectRelease)));
 		}

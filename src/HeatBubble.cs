@@ -11,6 +11,7 @@ public partial class HeatBubble : Node2D
         bubbleContainer = GetNode<BubbleContainer>("BaseBubble/BubbleContainer");
         if (bubbleContainer != null)
         {
+            bubbleContainer.SetCurrentBubbleType(BubbleType.Heat);
             bubbleContainer.Connect(
         BubbleContainer.SignalName.ObjectPulled,
         new Callable(this, nameof (OnObjectPull))

@@ -13,6 +13,7 @@ public partial class TimeBubble : Node2D
         bubbleContainer = GetNode<BubbleContainer>("BaseBubble/BubbleContainer");
         if (bubbleContainer != null)
         {
+            bubbleContainer.SetCurrentBubbleType(BubbleType.Time);
             bubbleContainer.Connect("ObjectPulled", new Callable(this, nameof(OnObjectPull)));
             bubbleContainer.Connect("ObjectReleased", new Callable(this, nameof(OnObjectRelease)));
         }
