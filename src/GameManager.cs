@@ -1,6 +1,7 @@
 using Godot;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public partial class GameManager : Node
 {
@@ -153,7 +154,7 @@ public partial class GameManager : Node
 
             if (customer.Patience <= 0)
             {
-                newQueue.Dequeue();
+                newQueue = new Queue<Customer>(newQueue.Where(c => c != customer));
 
                 _customersLeft++;
 
@@ -180,7 +181,7 @@ public partial class GameManager : Node
 
                             customer.Served = true;
 
-                            newQueue.Dequeue();
+                            newQueue = new Queue<Customer>(newQueue.Where(c => c != customer));
 
                             newCounter.Add(counterItem);
 
