@@ -17,11 +17,7 @@ namespace Godot.Collections
 
 		public int Count => _items.Count;
 
-		public T this[int index]
-		{
-			get => _items[index];
-			set => _items[index] = value;
-		}
+		public T this[int index] => _items[index];
 
 		public void Add(T item) => _items.Add(item);
 

@@ -32,7 +32,7 @@ namespace Godot
 
 		public SceneTree GetTree() => _tree;
 
-		public bool IsInsideTree() => _tree != null;
+		internal bool IsInsideTree() => _tree != null;
 
 		public Node GetParent() => _parent;
 
@@ -49,7 +49,7 @@ namespace Godot
 			}
 		}
 
-		public void RemoveChild(Node node)
+		internal void RemoveChild(Node node)
 		{
 			_children.Remove(node);
 			node._parent = null;
@@ -250,7 +250,7 @@ namespace Godot
 			public static readonly string Timeout = "timeout";
 		}
 
-		public double TimeLeft { get; set; }
+		internal double TimeLeft;
 
 		internal bool ProcessAlways;
 	}
@@ -259,7 +259,7 @@ namespace Godot
 	{
 		private Vector2 _mouse;
 
-		public Vector2 GetMousePosition() => _mouse;
+		internal Vector2 GetMousePosition() => _mouse;
 
 		public void WarpMouse(Vector2 position) => _mouse = position;
 

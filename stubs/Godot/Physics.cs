@@ -26,7 +26,7 @@ namespace Godot
 
 		public uint CollisionMask { get; set; } = 1;
 
-		public bool InputPickable { get; set; } = true;
+		internal bool InputPickable = true;
 
 		public void SetPickable(bool enabled) => InputPickable = enabled;
 

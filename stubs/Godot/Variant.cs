@@ -30,11 +30,7 @@ namespace Godot
 
 		public static implicit operator Variant(bool value) => new Variant(value);
 		public static implicit operator Variant(int value) => new Variant(value);
-		public static implicit operator Variant(long value) => new Variant(value);
 		public static implicit operator Variant(float value) => new Variant(value);
-		public static implicit operator Variant(double value) => new Variant(value);
-		public static implicit operator Variant(string value) => new Variant(value);
-		public static implicit operator Variant(Vector2 value) => new Variant(value);
 		public static implicit operator Variant(Color value) => new Variant(value);
 		public static implicit operator Variant(GodotObject value) => new Variant(value);
 

@@ -11,6 +11,9 @@ public class SignalGenerator : IIncrementalGenerator
 {
 	private const string Suffix = "EventHandler";
 
+	private static string EventName(INamedTypeSymbol handler) =>
+		handler.Name.EndsWith(Suffix) ? handler.Name.Substring(0, handler.Name.Length - Suffix.Length) : handler.Name;
+
 	public void Initialize(IncrementalGeneratorInitializationContext context)
 	{
 		var delegates = context.SyntaxProvider.ForAttributeWithMetadataName("Godot.SignalAttribute",
@@ -31,13 +34,12 @@ public class SignalGenerator : IIncrementalGenerator
 				text.Append("\tpublic new class SignalName : ")
 					.Append(type.BaseType.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat))
 					.Append(".SignalName\n\t{\n");
-				var names = group.Select(d => d.Name.EndsWith(Suffix) ? d.Name.Substring(0, d.Name.Length - Suffix.Length) : d.Name).ToList();
-				foreach (var name in names)
-					text.Append("\t\tpublic static readonly string ").Append(name).Append(" = \"").Append(name).Append("\";\n");
+				foreach (var d in group)
+					text.Append("\t\tpublic static readonly string ").Append(EventName(d)).Append(" = \"").Append(EventName(d)).Append("\";\n");
 				text.Append("\t}\n");
 				foreach (var d in group)
 				{
-					var name = names[group.ToList().IndexOf(d)];
+					var name = EventName(d);
 					text.Append("\tpublic event ").Append(d.Name).Append(' ').Append(name)
 						.Append(" { add => AddSignalHandler(\"").Append(name).Append("\", value); remove => RemoveSignalHandler(\"")
 						.Append(name).Append("\", value); }\n");
