@@ -20,7 +20,6 @@ public static class Scenes
 		PackedScene.Register("res://scene/Credits.tscn", () =>
 		{
 			var credits = Full(new Credits());
-			credits.AddChild(new Label { Name = "Text", Text = "A potion shop. Scripts: the game's team.", Position = new Vector2(400, 200) });
 			credits.AddChild(Button("Back", 500, 500, credits, "OnBackButtonPressed"));
 			return credits;
 		});

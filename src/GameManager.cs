@@ -69,6 +69,7 @@ public partial class GameManager : Node
         switch (_state)
         {
             case "PAUSE":
+                break;
             case "RESUME":
                 _state = "RUNNING";
                 break;

@@ -80,6 +80,9 @@ public class CustomerTests
 
 		var statistics = _play.Node<Label>("SceneManager/GameWin/Statistics");
 		Assert.StartsWith("Days: 2\nCustomers Served: 0\nCustomers Left: 0", statistics.Text);
+		_play.Run("wait 5");
+		Assert.Equal("PAUSE", GameManager.Instance.State);
+		Assert.Equal(0, GameManager.Instance.Time);
 		_play.Run("click 510 410\nframes 2");
 		Assert.Null(_play.Tree.Root.GetNode("SceneManager/GameWin"));
 		Assert.Equal("RUNNING", GameManager.Instance.State);
@@ -90,6 +93,7 @@ public class CustomerTests
 	public void NoHealthLeftShowsGameOverAndItsButtonResetsToTheMenu()
 	{
 		GameManager.Instance.Reset();
+		GameManager.Instance.Resumes();
 		for (int i = 0; i < 300 && _play.Tree.Root.GetNode("SceneManager/GameOver") == null; i++)
 		{
 			_play.Run("frames 1");

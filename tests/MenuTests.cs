@@ -13,7 +13,7 @@ public class MenuTests
 	{
 		Assert.NotNull(_play.Node<Button>("SceneManager/MainMenu/Play"));
 
-		_play.Run("click 510 310\nframes 2");
+		_play.Run("wait 10\nclick 510 310\nframes 2");
 
 		Assert.Null(_play.Tree.Root.GetNode("SceneManager/MainMenu"));
 		Assert.NotNull(_play.Node<Node2D>("SceneManager/Game/World"));
