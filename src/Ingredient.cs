@@ -31,8 +31,8 @@ public partial class Ingredient : Item
     }
 
     /// <summary>
-    /// The copy takes name, modifier, description and sprite; Modifiers starts as a new empty
-    /// array, so list edits on either object stay separate.
+    /// The copy takes name, modifier, description, sprite and a new array of the same modifiers,
+    /// so list edits on either object stay separate.
     /// </summary>
-    public Ingredient Clone() => new Ingredient {Name = Name, Modifier = Modifier, Description = Description, Sprite = Sprite};
+    public Ingredient Clone() => new Ingredient {Name = Name, Modifier = Modifier, Description = Description, Sprite = Sprite, Modifiers = new Godot.Collections.Array<string>(Modifiers)};
 }

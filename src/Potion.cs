@@ -33,8 +33,8 @@ public partial class Potion : Item {
     }
     
     /// <summary>
-    /// The copy carries name, description and sprite only; Modifier and Modifiers keep their empty
-    /// defaults and LiquidColor is red.
+    /// The copy carries every field; Modifiers is a new array, so list edits on either object stay
+    /// separate.
     /// </summary>
-    public Potion Clone() => new Potion() {Name = Name, Description = Description, Sprite = Sprite};
+    public Potion Clone() => new Potion() {Name = Name, Description = Description, Sprite = Sprite, Modifier = Modifier, Modifiers = new Godot.Collections.Array<string>(Modifiers), LiquidColor = LiquidColor};
 }

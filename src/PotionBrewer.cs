@@ -18,6 +18,7 @@ public partial class PotionBrewer : Area2D
 	public override void _Ready()
 	{
 		BodyEntered += OnBodyEntered;
+		BodyExited += body => _ingredients.Remove(body.GetParent() as ItemObject);
 	}
 
 	/// <summary>
@@ -32,17 +33,16 @@ public partial class PotionBrewer : Area2D
 
 		_ingredients.Add(ingredient);
 
-		// Brewing waits until the configured count is reached; the same ItemObject entering twice
-		// counts twice.
+		// Brewing waits until the configured count is reached; an item that leaves is no longer
+		// counted.
 		if (_ingredients.Count < _maxIngredients)
 		{
 			return;
 		}
 
 		var items = _ingredients.Select(io => io.GetItem()).ToArray();
-		// A direct cast, so a non-Potion mix result throws; a null result still spawns an
-		// uncoloured potion.
-		var potionItem = (Potion)RecipeManager.Instance.Mix(items);
+		// A mix result that is not a Potion, like a null one, still spawns an uncoloured potion.
+		var potionItem = RecipeManager.Instance.Mix(items) as Potion;
 
 		if (_outputPosition == null)
 		{

@@ -54,9 +54,26 @@ public class ToolTests
 		var potion = Assert.Single(_play.World.GetChildren().OfType<PotionObject>());
 		Assert.Equal(new Vector2(950, 350), potion.GlobalPosition);
 		var liquid = (ShaderMaterial)potion.GetNode<Sprite2D>("Liquid").Material;
-		Assert.Equal(_play.Recipes.ObtainPotion("Healing Potion").LiquidColor, liquid.GetShaderParameter("color").Obj);
+		Assert.Equal(new Color(0.9f, 0.1f, 0.15f), liquid.GetShaderParameter("color").Obj);
 		potion.Rotation = 0.3f;
 		_play.Run("frames 1");
 		Assert.Equal(0.3f, liquid.GetShaderParameter("bottle_rotation").Obj);
+	}
+
+	[Fact]
+	public void BrewerCountsOnlyItemsInsideAndPoursAPotionWithoutARecipe()
+	{
+		var berry = _play.Place(_play.Recipes.ObtainIngredient("Berry"), 950, 450);
+		_play.Run("frames 2");
+		berry.GlobalPosition = new Vector2(600, 500);
+		_play.Place(_play.Recipes.ObtainIngredient("Crystal"), 950, 450);
+		_play.Run("frames 2");
+		Assert.Empty(_play.World.GetChildren().OfType<PotionObject>());
+
+		_play.Place(_play.Recipes.ObtainIngredient("Herb"), 950, 450);
+		var printed = Play.Output(() => _play.Run("frames 2"));
+
+		Assert.DoesNotContain("ERROR", printed);
+		Assert.Single(_play.World.GetChildren().OfType<PotionObject>());
 	}
 }
