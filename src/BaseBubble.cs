@@ -78,8 +78,8 @@ public partial class BaseBubble : DraggableObject
     }
     
     /// <summary>
-    /// _lastMousePosition is only updated while dragging a Crush bubble, so the first frame after a
-    /// pause measures the jump from the old position and can count as a shake on its own.
+    /// _lastMousePosition is updated while dragging a Crush bubble and when a drag starts, so the
+    /// first frame measures from where the bubble was taken.
     /// </summary>
     private void UpdateMouseShake()
     {
@@ -105,6 +105,8 @@ public partial class BaseBubble : DraggableObject
     public override void _InputEvent(Viewport viewport, InputEvent @event, int shapeIdx)
     {
         base._InputEvent(viewport, @event, shapeIdx); // Handles the drag start
+        if (@event is InputEventMouseButton { ButtonIndex: MouseButton.Left, Pressed: true })
+            _lastMousePosition = GetGlobalMousePosition();
         
         if (_currentType == BubbleType.Heat && @event is InputEventMouseButton { ButtonIndex: MouseButton.Left, Pressed: true })
         {
@@ -172,6 +174,7 @@ public partial class BaseBubble : DraggableObject
       
         CancelPreviousTask();
         _cancellationTokenSource = new CancellationTokenSource();
+        CancellationTokenSource runSource = _cancellationTokenSource;
 
         Item itemToPull = dragObject.GetItem();
 
@@ -223,8 +226,12 @@ public partial class BaseBubble : DraggableObject
         }
         finally
         {
-            _bubbleContainer.SetBusy(false);
-            _isProcessing = false;
+            // A run cancelled by a drop leaves the flags to a run that a later pull started.
+            if (_cancellationTokenSource == runSource)
+            {
+                _bubbleContainer.SetBusy(false);
+                _isProcessing = false;
+            }
         }
     }
 
@@ -260,6 +267,7 @@ public partial class BaseBubble : DraggableObject
 
     private async Task WaitForShakeCompletion(CancellationToken token)
     {
+        _shakeAmount = 0;
         while (_shakeAmount < ShakeAmountThreshold)
         {
             token.ThrowIfCancellationRequested();
@@ -338,7 +346,7 @@ public partial class BaseBubble : DraggableObject
     
     /// <summary>
     /// This clears _isProcessing but leaves the awaited wait running, and the finally block in
-    /// OnObjectPull clears it again when that wait ends.
+    /// OnObjectPull clears it again when that wait ends, unless a later pull has started a new run.
     /// </summary>
     private void OnObjectRelease(Node body)
     {

@@ -65,6 +65,34 @@ public class BubbleTests
 	}
 
 	[Fact]
+	public void ShakesWithoutAnItemDoNotCrushTheNextOne()
+	{
+		_play.Run(DragBubble + "\n" + Shakes(15));
+		_play.Place(_play.Recipes.ObtainIngredient("Berry"), 300, 300);
+		_play.Run("mouse 300 310\nframes 5");
+
+		Assert.Empty(Assert.Single(Items).GetItem().Modifiers);
+	}
+
+	[Fact]
+	public void ItemPulledAfterADroppedTimeWaitKeepsTheBubbleBusyUntilItIsAged()
+	{
+		var container = Bubble.GetNode<BubbleContainer>("BubbleContainer");
+		_play.Run(DragBubble + "\npress right\npress right\nframes 1");
+		_play.Place(_play.Recipes.ObtainIngredient("Berry"), 300, 300);
+		_play.Run("wait 1\npress right\nframes 1");
+		var crystal = _play.Place(_play.Recipes.ObtainIngredient("Crystal"), 300, 300);
+
+		_play.Run("wait 2.5");
+		Assert.True(container.GetBusy());
+		Assert.True(GodotObject.IsInstanceValid(crystal));
+		_play.Run("wait 1");
+
+		Assert.Equal(new[] { "Aged" }, Items.Single(i => i.GetItem().Name == "Crystal").GetItem().Modifiers);
+		Assert.False(container.GetBusy());
+	}
+
+	[Fact]
 	public void StationReplacesAnItemAfterThreeSecondsAndStaysBusyTwoMore()
 	{
 		var container = _play.Node<BubbleContainer>("SceneManager/Game/World/CrushBubble/BaseBubble/BubbleContainer");
