@@ -57,6 +57,7 @@ public partial class GameManager : Node
         if (_instance != null)
         {
             QueueFree();
+            return;
         }
 
         _instance = this;
@@ -109,7 +110,6 @@ public partial class GameManager : Node
 
             case "WIN":
                 SceneManager.Instance.Push("GameWin");
-                Reset();
                 _state = "PAUSE";
                 break;
             case "GAME_OVER":

@@ -12,11 +12,11 @@ public partial class RecipeManager : Node
 	
 	public override void _EnterTree()
 	{
-		// A second manager frees itself, yet it still overwrites _instance on the next line, so
-		// Instance ends up pointing at the node that is being freed.
+		// A second manager frees itself and leaves Instance on the first.
 		if(_instance != null)
 		{
 			QueueFree();
+			return;
 		}
 		_instance = this;
 	}

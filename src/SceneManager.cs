@@ -17,6 +17,7 @@ public partial class SceneManager : Node
 		if (_instance != null)
 		{
 			QueueFree();
+			return;
 		}
 
 		_instance = this;

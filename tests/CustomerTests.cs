@@ -83,6 +83,8 @@ public class CustomerTests
 		_play.Run("wait 5");
 		Assert.Equal("PAUSE", GameManager.Instance.State);
 		Assert.Equal(0, GameManager.Instance.Time);
+		Assert.Equal(2, GameManager.Instance.Day);
+		Assert.Equal(0.011, GameManager.Instance.Difficulty, 6);
 		_play.Run("click 510 410\nframes 2");
 		Assert.Null(_play.Tree.Root.GetNode("SceneManager/GameWin"));
 		Assert.Equal("RUNNING", GameManager.Instance.State);

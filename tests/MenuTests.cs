@@ -23,6 +23,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void SecondManagersFreeThemselvesAndLeaveTheFirst()
+	{
+		var managers = (GameManager.Instance, RecipeManager.Instance, SceneManager.Instance);
+
+		Scenes.AddAutoloads(_play.Tree);
+		_play.Run("frames 1");
+
+		Assert.Equal(managers, (GameManager.Instance, RecipeManager.Instance, SceneManager.Instance));
+		Assert.True(GodotObject.IsInstanceValid(RecipeManager.Instance));
+	}
+
+	[Fact]
 	public void CreditsOpenOverTheMenuAndBackReturns()
 	{
 		_play.Run("click 510 390\nframes 1");
