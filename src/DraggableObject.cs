@@ -3,7 +3,7 @@ using Godot;
 public partial class DraggableObject : RigidBody2D
 {
 	[Export] public float FollowStrength = 25f;
-	[Export] public float BaseGravityScale = (float)ProjectSettings.GetSetting("physics/2d/default_gravity");
+	[Export] public float BaseGravityScale = 1f;
 	[Export] public float ThrowDamp = 0.1f;
 	[Export] public float TiltStrength = 0.2f;
 	[Export] public float TiltSpeed = 5f;

@@ -1,6 +1,5 @@
-// Stand-in for the Godot engine: vectors, colours, maths, random numbers, clock, settings and GD.
+// Stand-in for the Godot engine: vectors, colours, maths, random numbers, clock and GD.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -131,17 +130,6 @@ namespace Godot
 		private static readonly Stopwatch Clock = Stopwatch.StartNew();
 
 		public static ulong GetTicksUsec() => (ulong)(Clock.ElapsedTicks * 1_000_000 / Stopwatch.Frequency);
-	}
-
-	public static class ProjectSettings
-	{
-		private static readonly Dictionary<string, Variant> Settings = new()
-		{
-			["physics/2d/default_gravity"] = 980f,
-		};
-
-		public static Variant GetSetting(string name, Variant defaultValue = default) =>
-			Settings.TryGetValue(name, out var value) ? value : defaultValue;
 	}
 
 	public static class GD

@@ -35,7 +35,6 @@ namespace Godot
 		public static implicit operator Variant(GodotObject value) => new Variant(value);
 
 		public static explicit operator bool(Variant value) => (bool)ConvertTo(value.Obj, typeof(bool));
-		public static explicit operator float(Variant value) => (float)ConvertTo(value.Obj, typeof(float));
 
 		public override string ToString() => GD.Str(Obj, false);
 
