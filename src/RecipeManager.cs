@@ -133,7 +133,7 @@ public partial class RecipeManager : Node
 		{
 			// The first recipe in load order that matches wins, and that order is whatever file
 			// order Directory.GetFiles returns. A recipe whose Type is neither "ingredient" nor
-			// "potion" ends the search without moving on to later recipes.
+			// "potion" is passed over and the search goes on.
 			if(IngredientCompare(recipe.Ingredients, givenIngredients) && recipe.Action == action)
 			{
 				if(recipe.Type == "ingredient")
