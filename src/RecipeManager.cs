@@ -28,7 +28,6 @@ public partial class RecipeManager : Node
 		var files = System.IO.Directory.GetFiles(recipeDir, "*.tres");
 		foreach (var file in files)
 		{
-			ResourceLoader.Load(file);
 			Recipe resource = (Recipe)ResourceLoader.Load(file);
 			recipes.Add(resource);
 		}
@@ -38,7 +37,6 @@ public partial class RecipeManager : Node
 		files = System.IO.Directory.GetFiles(ingredientDir, "*.tres");
 		foreach (var file in files)
 		{
-			ResourceLoader.Load(file);
 			Ingredient resource = (Ingredient)ResourceLoader.Load(file);
 			ingredients.Add(resource);
 		}
@@ -48,7 +46,6 @@ public partial class RecipeManager : Node
 		files = System.IO.Directory.GetFiles(potionDir, "*.tres");
 		foreach (var file in files)
 		{
-			ResourceLoader.Load(file);
 			Potion resource = (Potion)ResourceLoader.Load(file);
 			potions.Add(resource);
 		}
@@ -197,8 +194,7 @@ public partial class RecipeManager : Node
 		// Modifiers is not copied, so adding "Crushed" changes the first item's own list. Its
 		// recipe key then already carries the modifier, and the item returned when no recipe
 		// matches is that same altered item.
-		var modifiedItems = items[0].Modifiers;
-		modifiedItems.Add("Crushed");
+		items[0].Modifiers.Add("Crushed");
 		
 		var keyIngredients = new Dictionary<string, Array<string>>();
 		foreach(Item item in items)
@@ -257,8 +253,7 @@ public partial class RecipeManager : Node
 	{
 		// This changes the first item's own Modifiers in place, so "Aged" stays on it whether or
 		// not a recipe matches.
-		var modifiedItems = items[0].Modifiers;
-		modifiedItems.Add("Aged");
+		items[0].Modifiers.Add("Aged");
 		
 		var keyIngredients = new Dictionary<string, Array<string>>();
 		foreach(Item item in items)
@@ -281,8 +276,7 @@ public partial class RecipeManager : Node
 	{
 		// This changes the first item's own Modifiers in place, so "Heated" stays on it whether or
 		// not a recipe matches.
-		var modifiedItems = items[0].Modifiers;
-		modifiedItems.Add("Heated");
+		items[0].Modifiers.Add("Heated");
 		
 		var keyIngredients = new Dictionary<string, Array<string>>();
 		foreach(Item item in items)
@@ -374,7 +368,7 @@ public partial class RecipeManager : Node
 		var rng = new RandomNumberGenerator();
 		rng.Randomize();
 		// RandiRange includes both ends, so Count - 1 is the highest valid index.
-		int index = (int)rng.RandiRange(0, ingredients.Count - 1);
+		int index = rng.RandiRange(0, ingredients.Count - 1);
 		return ingredients[index];
 	}
 
@@ -384,7 +378,7 @@ public partial class RecipeManager : Node
 			return null;
 		var rng = new RandomNumberGenerator();
 		rng.Randomize();
-		int index = (int)rng.RandiRange(0, potions.Count - 1);
+		int index = rng.RandiRange(0, potions.Count - 1);
 		// Clone the chosen potion.
 		return potions[index].Clone();
 	}
