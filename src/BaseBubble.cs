@@ -113,9 +113,9 @@ public partial class BaseBubble : DraggableObject
             HandleHeatBubbleClick();
         }
 
-        if (@event is InputEventMouseButton mouseWheel && 
-            mouseWheel.ButtonIndex == MouseButton.Right && 
-            mouseWheel.Pressed)
+        if (@event is InputEventMouseButton mouseButton && 
+            mouseButton.ButtonIndex == MouseButton.Right && 
+            mouseButton.Pressed)
         {
             // Right-click does something only while dragging. A busy container drops its item,
             // otherwise the type cycles.
@@ -355,8 +355,6 @@ public partial class BaseBubble : DraggableObject
             ResetInteractionState();
             _isProcessing = false;
         }
-        
-        return;
     }
 
 }

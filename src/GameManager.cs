@@ -136,7 +136,7 @@ public partial class GameManager : Node
 
     private void SimulateCustomerPatience() {
 
-        int quece_pos = 0;
+        int queuePosition = 0;
         // Copy so customers can be dropped while the original queue is still being enumerated. It
         // replaces _customers at the end.
         Queue<Customer> newQueue = new Queue<Customer>(_customers);
@@ -151,7 +151,7 @@ public partial class GameManager : Node
             // frame rate.
             customer.Patience -= _difficulty * 0.0001;
             _health -= 0.0001 * _difficulty;
-            customer.QueuePosition = quece_pos;
+            customer.QueuePosition = queuePosition;
 
             if (customer.Patience <= 0)
             {
@@ -198,7 +198,7 @@ public partial class GameManager : Node
                     }
                 }
 
-                quece_pos++;
+                queuePosition++;
             }
         }
 
