@@ -45,7 +45,7 @@ public partial class CrushBubble : Node2D
 			DraggableObject crushedObject = RecipeManager.Instance.CreateItemObject(crushedItem);
 			GetParent().AddChild(crushedObject);
 			// The result appears exactly at the bubble container's position.
-			crushedObject.GlobalPosition = bubbleContainer.GlobalPosition + new Vector2(0, 0);
+			crushedObject.GlobalPosition = bubbleContainer.GlobalPosition;
 			await ToSignal(GetTree().CreateTimer(2f), SceneTreeTimer.SignalName.Timeout);
 			bubbleContainer.SetBusy(false);
 		}

@@ -56,11 +56,11 @@ public partial class HeatBubble : Node2D
 
             var item = draggableObject.GetItem();
             var heatedItem = RecipeManager.Instance.Heat(new[] { item });
-            DraggableObject newDItem = RecipeManager.Instance.CreateItemObject(heatedItem);
+            DraggableObject heatedObject = RecipeManager.Instance.CreateItemObject(heatedItem);
             // The heated result joins this bubble's parent and appears at the container's
             // position.
-            GetParent().AddChild(newDItem);
-            newDItem.GlobalPosition = bubbleContainer.GlobalPosition + new Vector2(0, 0);
+            GetParent().AddChild(heatedObject);
+            heatedObject.GlobalPosition = bubbleContainer.GlobalPosition;
 
             // Wait for another period (e.g., 2 seconds) before unlocking
             await ToSignal(GetTree().CreateTimer(2.0), SceneTreeTimer.SignalName.Timeout);

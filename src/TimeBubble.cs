@@ -42,28 +42,28 @@ public partial class TimeBubble : Node2D
         bubbleContainer.SetBusy(true);                
         await ToSignal(GetTree().CreateTimer(3f), SceneTreeTimer.SignalName.Timeout);
 
-        if (body is DraggableObject newBody)
+        if (body is DraggableObject draggable)
         {
             // Debug: Check if object is still valid
-            GD.Print($"OnObjectPull: About to QueueFree {newBody.Name}, IsInstanceValid: {GodotObject.IsInstanceValid(body)}");
+            GD.Print($"OnObjectPull: About to QueueFree {draggable.Name}, IsInstanceValid: {GodotObject.IsInstanceValid(body)}");
             
             // Destroy the item before timebubbling
-            newBody.QueueFree();
+            draggable.QueueFree();
             
             // Debug: Confirm QueueFree was called
-            GD.Print($"OnObjectPull: QueueFree called on {newBody.Name}");
+            GD.Print($"OnObjectPull: QueueFree called on {draggable.Name}");
 
             // Generate the item timebubbled               
-            Item newItem = RecipeManager.Instance.Time(new Item[] { newBody.GetItem() });
+            Item agedItem = RecipeManager.Instance.Time(new Item[] { draggable.GetItem() });
             // The new object is built from the item read off the old body, which was only queued
             // for freeing and is still readable in this frame.
-            DraggableObject newBodyInstance = RecipeManager.Instance.CreateItemObject(newItem);
+            DraggableObject agedObject = RecipeManager.Instance.CreateItemObject(agedItem);
 
             // Reallocate the newly Timebubbled item
-            GetParent().AddChild(newBodyInstance);
+            GetParent().AddChild(agedObject);
             // The aged item appears at the container's global position, in the bubble's parent
             // rather than inside the bubble.
-            newBodyInstance.GlobalPosition = bubbleContainer.GlobalPosition + new Vector2(0, 0);
+            agedObject.GlobalPosition = bubbleContainer.GlobalPosition;
             // Holds the busy flag 2 s more so the fresh item is not pulled straight back in.
             await ToSignal(GetTree().CreateTimer(2f), SceneTreeTimer.SignalName.Timeout);
 
