@@ -8,7 +8,7 @@ public partial class TrashDetector : Area2D
 	private DraggableObject _object;
 	private Color _color;
 	private bool _isThrown = false;
-	private double frame = 0;
+	private double _shownTime = 0;
 
 	[Signal]
 	public delegate void ThrownEventHandler(Node body);
@@ -20,21 +20,20 @@ public partial class TrashDetector : Area2D
 
 	public override void _Process(double delta)
 	{
-		// While thrown, the bubbles are recoloured every frame from the held object; frame
-		// accumulates seconds, not frames.
-		if (frame < 2 && _isThrown) {
-			foreach (var _b in _bubbleParticles) {
-			    _b.Modulate = GenerateColor();
+		// While thrown, the bubbles are recoloured every frame from the held object.
+		if (_shownTime < 2 && _isThrown) {
+			foreach (var particles in _bubbleParticles) {
+			    particles.Modulate = GenerateColor();
 			}
-			frame += delta;
+			_shownTime += delta;
 		}
 		// After 1.5 s the detector resets and clears _object so a new object can be taken.
-		if (frame > 1.5) {
-			frame = 0;
+		if (_shownTime > 1.5) {
+			_shownTime = 0;
 			_isThrown = false;
 			_object = null;
-			foreach (var _b in _bubbleParticles) {
-			    _b.Modulate = Colors.WhiteSmoke;
+			foreach (var particles in _bubbleParticles) {
+			    particles.Modulate = Colors.WhiteSmoke;
 			}
 		}
 	}
@@ -76,9 +75,9 @@ public partial class TrashDetector : Area2D
 	            break;
 	    }
 
-	    foreach (var _b in _bubbleParticles)
+	    foreach (var particles in _bubbleParticles)
 	    {
-	        _b.Modulate = _color;
+	        particles.Modulate = _color;
 	    }
 	}
 
