@@ -122,7 +122,7 @@ public partial class IngredientHolder : Area2D
         
         if (draggableObject != null)
         {
-            if(draggableObject?.GetItem() is Ingredient){
+            if(draggableObject.GetItem() is Ingredient){
                 // Set its position somewhere visible (e.g., near the center of the cauldron)
                 draggableObject.GlobalPosition = new Vector2(320, 10); // Offset position
 

@@ -52,9 +52,7 @@ public partial class PotionBrewer : Area2D
 			return;
 		}
 
-		var potionObject = _potionObjectScene.Instantiate();
-
-		PotionObject potion = potionObject as PotionObject;
+		PotionObject potion = _potionObjectScene.Instantiate() as PotionObject;
 		if (potion == null)
 		{
 			GD.PushError("Could not cast instantiated object to PotionObject!");
